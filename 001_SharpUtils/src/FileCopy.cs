@@ -178,6 +178,8 @@ namespace SharpUtils
 				}
 				// write out the rest of the bits
 				streamToFile.Write(buffer, 0, nBytesRead);
+				// drop what an existing target held past the copied bytes
+				streamToFile.SetLength(streamToFile.Position);
 			}
 			catch(System.ArgumentNullException e)
 			{

@@ -188,8 +188,8 @@ namespace SharpUtils
 		}
 		
 		/// <summary>
-		/// Shares the same XmlTextWriter with the source logger; the Use flags are left false, so
-		/// the copy writes nothing.
+		/// Shares the same XmlTextWriter and event log with the source logger, so the copy logs to
+		/// the same targets.
 		/// </summary>
 		public Logger(Logger log)
 		{
@@ -198,6 +198,9 @@ namespace SharpUtils
 			FileName = log.FileName;
 			UseTimeStamp = log.UseTimeStamp;
 			xmlWriter = log.xmlWriter;
+			simpleEventLog = log.simpleEventLog;
+			bUseXMLFile = log.bUseXMLFile;
+			bUseEventLog = log.bUseEventLog;
 		}
 
 
@@ -321,8 +324,7 @@ namespace SharpUtils
 		}
 		
 		/// <summary>
-		/// Takes the opposite event log test from the two-argument overload and does not check
-		/// bUseEventLog, so without an event log it fails on null.
+		/// Takes the opposite event log test from the two-argument overload.
 		/// </summary>
 		public void Log(DebugLevelSet dblPriority, string message, string type)
 		{
@@ -333,7 +335,7 @@ namespace SharpUtils
 					WriteXML(dblPriority, message, type);
 				}
 
-				if(dblPriority >= DebugLevelSet.WarningsAndErrors)
+				if(dblPriority >= DebugLevelSet.WarningsAndErrors && bUseEventLog==true)
 				{
 					WriteEventLog(dblPriority, message);
 				}
