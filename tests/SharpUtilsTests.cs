@@ -8,20 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-	public class SharpUtilsTests : IDisposable
+	public class SharpUtilsTests : TempFolderTest
 	{
-		private string m_strFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-		public SharpUtilsTests()
-		{
-			Directory.CreateDirectory(m_strFolder);
-		}
-
-		public void Dispose()
-		{
-			Directory.Delete(m_strFolder, true);
-		}
-
 		private string Write(string strName, string strText)
 		{
 			string strPath = Path.Combine(m_strFolder, strName);

@@ -176,6 +176,59 @@ namespace PicLib
 			}
 			return dest;
 		}
+		/// <summary>
+		/// In-place radix-2 complex FFT of the first 2^m points.
+		/// </summary>
+		/// <param name="forward">True for the forward transform, which is divided by the point count;
+		/// false for the inverse.</param>
+		/// <param name="m">Log2 of the point count.</param>
+		/// <param name="x">Real parts.</param>
+		/// <param name="y">Imaginary parts.</param>
+		public static void FFT(bool forward, int m, double[] x, double[] y)
+		{
+			int n = 1 << m;
+			int i, j, k, len;
+			double t;
+			// bit-reversal permutation
+			for(i = 1, j = 0; i < n; i++)
+			{
+				for(k = n >> 1; (j & k) != 0; k >>= 1)
+					j ^= k;
+				j |= k;
+				if(i < j)
+				{
+					t = x[i]; x[i] = x[j]; x[j] = t;
+					t = y[i]; y[i] = y[j]; y[j] = t;
+				}
+			}
+			// butterflies of growing length
+			for(len = 2; len <= n; len <<= 1)
+			{
+				double angle = (forward ? -2 : 2) * Math.PI / len;
+				for(i = 0; i < n; i += len)
+				{
+					for(k = 0; k < len / 2; k++)
+					{
+						int a = i + k, b = a + len / 2;
+						double c = Math.Cos(angle * k), s = Math.Sin(angle * k);
+						double tx = x[b] * c - y[b] * s;
+						double ty = x[b] * s + y[b] * c;
+						x[b] = x[a] - tx;
+						y[b] = y[a] - ty;
+						x[a] += tx;
+						y[a] += ty;
+					}
+				}
+			}
+			if(forward)
+			{
+				for(i = 0; i < n; i++)
+				{
+					x[i] /= n;
+					y[i] /= n;
+				}
+			}
+		}
 		struct _complex
 		{
 			public double x, y;

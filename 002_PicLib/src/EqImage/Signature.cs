@@ -1,3 +1,4 @@
+using System;
 using System.Drawing.Imaging;
 using System.Security.Cryptography;
 
@@ -26,6 +27,22 @@ namespace PicLib.EqImage
 		public int getSize() 
 		{
 			return m_KeySignature.Length;
+		}
+
+		/// <summary>
+		/// Scale the signature vector to unit Euclidean length.
+		/// </summary>
+		public void Normalize() 
+		{
+			double len = 0;
+			foreach(double d in m_KeySignature)
+				len += d * d;
+			len = Math.Sqrt(len);
+			if(len > 0)
+			{
+				for(int x = 0; x < m_KeySignature.Length; x++)
+					m_KeySignature[ x ] /= len;
+			}
 		}
 	}
 }

@@ -36,6 +36,42 @@ namespace PicLib.ImageSOM
 			return d * d;
 		}
 
+		/// <summary>
+		/// Index of the bin, of bins equal ranges from min to max, that holds the value; max falls
+		/// in the last bin.
+		/// </summary>
+		private static int Bin(double value, int bins, double min, double max)
+		{
+			return Math.Max(0, Math.Min(bins - 1, (int)((value - min) * bins / (max - min))));
+		}
+
+		/// <summary>
+		/// Histogram of each pixel's RGB value, as fractions of the pixel count.
+		/// </summary>
+		public double[] CreateColorHistogram(BitmapEx bit, int bins, int min, int max)
+		{
+			Bitmap bmp = bit.GetBitmap();
+			double[] hist = new double[bins];
+			for(int y = 0; y < bmp.Height; y++)
+				for(int x = 0; x < bmp.Width; x++)
+					hist[Bin(BitmapEx.ToRgb(bmp.GetPixel(x, y)), bins, min, max)] += 1.0 / (bmp.Width * bmp.Height);
+			return hist;
+		}
+
+		/// <summary>
+		/// Histogram of the Distance between each pixel and its right-hand neighbour, as fractions
+		/// of the pairs counted.
+		/// </summary>
+		public double[] CreateTextureHistogram(BitmapEx bit, int bins, double min, double max)
+		{
+			Bitmap bmp = bit.GetBitmap();
+			double[] hist = new double[bins];
+			for(int y = 0; y < bmp.Height; y++)
+				for(int x = 0; x + 1 < bmp.Width; x++)
+					hist[Bin(Distance(bmp.GetPixel(x, y), bmp.GetPixel(x + 1, y)), bins, min, max)] += 1.0 / ((bmp.Width - 1) * bmp.Height);
+			return hist;
+		}
+
 		public ArrayList Train(Bitmap bmp, int w, int h)
 		{
 			Logger theLogger = new Logger();
