@@ -17,7 +17,7 @@ namespace Example
 				Console.WriteLine("usage: mono Example.exe image1 image2");
 				return 1;
 			}
-			// FFT2 needs power-of-two sizes; 64 blocks of 8 x 8 make the signature
+			// FFT2's spectrum fills only power-of-two sizes; 64 blocks of 8 x 8 make the signature
 			CEqImage eqImage = new CEqImage(64, 64, 64, 8);
 			double dDistance = eqImage.Compare(new Uri(Path.GetFullPath(args[0])).AbsoluteUri, new Uri(Path.GetFullPath(args[1])).AbsoluteUri);
 			Console.WriteLine("Distance: " + dDistance);

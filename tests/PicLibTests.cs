@@ -76,6 +76,7 @@ namespace Tests
 			Bitmap flatSpectrum = flat.FFT2();
 			Bitmap patternSpectrum = pattern.FFT2();
 			Assert.Equal(new Size(64, 64), flatSpectrum.Size);
+			Assert.Equal(new Size(100, 80), new BitmapEx(Draw(0, true)).FFT2().Size);
 			int nDiffering = 0;
 			for(int y = 0; y < 64; y++)
 				for(int x = 0; x < 64; x++)
@@ -110,10 +111,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CompareWithConverterIsZeroOnlyForTheSameBitmap()
+		public void CompareWithConverterIsZeroOnlyForTheSameBitmapAndLeavesTheBitmapsAlone()
 		{
 			CEqImage eq = new CEqImage(64, 64, 64, 8);
-			Assert.Equal(0, eq.CompareWithConverter(new BitmapEx(Draw(0, false)), new BitmapEx(Draw(0, false))));
+			BitmapEx image = new BitmapEx(Draw(0, false));
+			Assert.Equal(0, eq.CompareWithConverter(image, new BitmapEx(Draw(0, false))));
+			Assert.Equal(new Size(100, 80), image.GetBitmap().Size);
+			Assert.Equal(Color.White.ToArgb(), image.GetBitmap().GetPixel(40, 30).ToArgb());
 			Assert.True(eq.CompareWithConverter(new BitmapEx(Draw(0, false)), new BitmapEx(Draw(0, true))) > 0);
 		}
 

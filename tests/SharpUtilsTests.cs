@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Xml;
 using SharpUtils;
 using Xunit;
@@ -131,14 +132,24 @@ namespace Tests
 			Assert.EndsWith(" second", root["Entry"]["Message"].InnerText);
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void LogFromACopy(Logger logger)
+		{
+			new Logger(logger).Log(DebugLevelSet.All, "from the copy");
+		}
+
 		[Fact]
 		public void LoggerCopyWritesToTheSameFile()
 		{
 			string strPath = Path.Combine(m_strFolder, "log.xml");
 			Logger logger = new Logger(strPath, "Doc");
-			new Logger(logger).Log(DebugLevelSet.All, "from the copy");
+			LogFromACopy(logger);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			logger.Log(DebugLevelSet.Errors, "after the copy is gone");
 			logger.Close();
 			Assert.Equal("from the copy", ReadLog(strPath)["All"]["Message"].InnerText);
+			Assert.Equal("after the copy is gone", ReadLog(strPath)["Errors"]["Message"].InnerText);
 		}
 
 		[Fact]

@@ -285,7 +285,7 @@ namespace SharpUtils
 
 
 		/// <summary>
-		/// On any failure the opened streams are left open.
+		/// Closes the streams it opened on both success and failure.
 		/// </summary>
 		public bool CopyFile(string strFromFile, string strToFile)
 		{
@@ -297,6 +297,7 @@ namespace SharpUtils
 			}
 			if(OpenFile(strToFile, false)==false)
 			{
+				streamFromFile.Close();
 				bError = true;
 				return false;
 			}
@@ -313,6 +314,8 @@ namespace SharpUtils
 			}
 
 			// return an error
+			streamFromFile.Close();
+			streamToFile.Close();
 			bError=true;
 			return false;
 
@@ -369,8 +372,9 @@ namespace SharpUtils
 			// otherwise return false
 			fromDetails.Dispose();
 			toDetails.Dispose();
-			// Returns false without setting Error when no copy is needed, so Error tells "skipped"
+			// Returns false with Error cleared when no copy is needed, so Error tells "skipped"
 			// apart from "failed".
+			bError = false;
 			return false;
 		}
 
@@ -403,6 +407,7 @@ namespace SharpUtils
 			
 			// return an error
 			this.streamFromFile.Close();
+			streamToFile.Close();
 			bError=true;
 			return false;
 		}
@@ -432,6 +437,7 @@ namespace SharpUtils
 			}
 
 			// return an error
+			streamFromFile.Close();
 			this.streamToFile.Close();
 			bError=true;
 			return false;
@@ -537,6 +543,7 @@ namespace SharpUtils
 			}
 
 			// otherwise return false
+			bError = false;
 			return false;
 		}
 

@@ -75,6 +75,8 @@ namespace SharpUtils
 		/// </summary>
 		public bool Open(string strLocation)
 		{
+			// close the stream of an earlier Open
+			Dispose();
 			bError = false;
 			bNewFile=false;
 			this.strLocation = strLocation;

@@ -20,6 +20,8 @@ namespace SharpUtils
 		private		XmlTextWriter			xmlWriter;
 		private		bool					bUseEventLog;
 		private		bool					bUseXMLFile;
+		// the logger a copy was made from; holding it keeps its finaliser off the shared writer
+		private		Logger					logSource;
 
 
 		public bool LogToEventViewer
@@ -201,18 +203,19 @@ namespace SharpUtils
 			simpleEventLog = log.simpleEventLog;
 			bUseXMLFile = log.bUseXMLFile;
 			bUseEventLog = log.bUseEventLog;
+			logSource = log;
 		}
 
 
 		/// <summary>
 		/// The writer is closed without writing the end elements, so an unclosed log stays
-		/// incomplete XML.
+		/// incomplete XML. A copy leaves the shared writer to its source.
 		/// </summary>
 		~Logger()
 		{
 			try
 			{
-				if(null!=xmlWriter)
+				if(null!=xmlWriter && null==logSource)
 					xmlWriter.Close();
 			}
 			catch(ObjectDisposedException)

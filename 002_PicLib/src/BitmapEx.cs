@@ -14,11 +14,12 @@ namespace PicLib
 		private Bitmap m_Bitmap;
 		static public BitmapEx loadImage(string url)
 		{
+			Stream s = null;
 			try
 			{
 				WebRequest req = WebRequest.Create(url);
 				req.Credentials = CredentialCache.DefaultCredentials;
-				Stream s = req.GetResponse().GetResponseStream(); 
+				s = req.GetResponse().GetResponseStream(); 
 
 				MemoryStream ms = new MemoryStream();
 				byte[] buf = new byte[1024];
@@ -33,6 +34,8 @@ namespace PicLib
 				return new BitmapEx(ms);
 			}
 			catch (Exception ){
+				if (s != null)
+					s.Close();
 				return null;
 			}
 
@@ -77,6 +80,7 @@ namespace PicLib
 			Image img = m_Bitmap.GetThumbnailImage (width, height, null, IntPtr.Zero );
 			m_Bitmap.Dispose ();
 			m_Bitmap = new Bitmap (img);
+			img.Dispose ();
 		}
 
 		/// <summary>
@@ -116,10 +120,11 @@ namespace PicLib
 			Bitmap dest = new Bitmap(m_Bitmap);
 
 			int m, n, mx, my, i, j;
-			for (m = 0; (m << 1) < m_Bitmap.Width; ++m);
-			mx = m << 1;
-			for (n = 0; (n << 1) < m_Bitmap.Height; ++n) ;
-			my = n << 1;
+			// the largest powers of two that fit the bitmap
+			for (m = 0; (2 << m) <= m_Bitmap.Width; ++m);
+			mx = 1 << m;
+			for (n = 0; (2 << n) <= m_Bitmap.Height; ++n) ;
+			my = 1 << n;
 
 			_complex[,] f2 = new _complex[mx, my];
 			for(j = 0; j < my; j++)

@@ -176,6 +176,8 @@ namespace PicLib.EqImage
 
 			double rtn = 0;
 			//resample and convert to graycale image
+			bmp1 = new BitmapEx (bmp1);
+			bmp2 = new BitmapEx (bmp2);
 			bmp1.Resample (m_iWidth ,m_iHeight);
 			bmp2.Resample (m_iWidth ,m_iHeight);
 			bmp1.GrayScale ();
