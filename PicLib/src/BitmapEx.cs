@@ -90,12 +90,12 @@ namespace PicLib
 		{
 			Rectangle rect = new Rectangle (0, 0, m_Bitmap.Width, m_Bitmap.Height);
 
-			const float on3 = 1f / 3f;
+			const float oneThird = 1f / 3f;
 
 			float[][]  colorMatrixElements = { 
-												 new float[] {on3,  on3,  on3,  0,  0},
-												 new float[] {on3,  on3,  on3,  0,  0},
-												 new float[] {on3,  on3,  on3,  0,  0},
+												 new float[] {oneThird,  oneThird,  oneThird,  0,  0},
+												 new float[] {oneThird,  oneThird,  oneThird,  0,  0},
+												 new float[] {oneThird,  oneThird,  oneThird,  0,  0},
 												 new float[] {0,        0,        0,  1,  0},
 												 new float[] {    0,        0,        0,  0,  1}
 											 };

@@ -115,13 +115,13 @@ namespace PicLib.ImageSOM
 				m_son.Learn();
 				m_son.Epoch();
 			}		
-			ArrayList resut = null;
+			ArrayList result = null;
 			for (int nInputNumber = 0; nInputNumber < nbImages; nInputNumber++)
 			{
 				m_son.SetValue((Pattern) patterns[nInputNumber]);
-				resut = m_son.Run ();
+				result = m_son.Run ();
 			}
-			return resut;
+			return result;
 		}
 		public ArrayList Run(Bitmap bmp, int w, int h)
 		{
@@ -148,13 +148,13 @@ namespace PicLib.ImageSOM
 					adaPat.SetInValue(color.Length + j, texture[j]);
 				patterns.Add(adaPat);
 			}
-			ArrayList resut = null;
+			ArrayList result = null;
 			for (int nInputNumber = 0; nInputNumber < nbImages; nInputNumber++)
 			{
 				m_son.SetValue((Pattern) patterns[nInputNumber]);
-				resut = m_son.Run ();
+				result = m_son.Run ();
 			}
-			return resut;
+			return result;
 		}
 
 		public double Compare(ArrayList out1, ArrayList out2)
@@ -162,11 +162,11 @@ namespace PicLib.ImageSOM
 			if(out1.Count != out2.Count)
 				return 0;
 			double rtn = 0;
-			double aaa;
+			double dist;
 			for(int i = 0; i < out1.Count; i++) 
 			{
-				aaa = (double)out1[i] - (double)out2[i];
-				rtn += aaa * aaa;
+				dist = (double)out1[i] - (double)out2[i];
+				rtn += dist * dist;
 			}
 			return Math.Sqrt(rtn);
 		}
