@@ -131,7 +131,7 @@ namespace SharpUtils
 
 			}
 
-			// then check for an error if nont return true
+			// then check for an error if none return true
 			if(bError==false)
 			{
 				return true;
@@ -159,17 +159,13 @@ namespace SharpUtils
 			{
 				int nBytesRead = 0;
 				byte[] buffer = new byte[nSize*nModifier];
-				
-				int nBytes;
 
 
 				nBytesRead = streamFromFile.Read(buffer, 0, nSize*nModifier);
 				while(nBytesRead!=0)
 				{
 					streamToFile.Write(buffer, 0, nBytesRead);
-					nBytes = streamFromFile.Read(buffer, 0, nSize*nModifier);
-
-					nBytesRead = nBytes;
+					nBytesRead = streamFromFile.Read(buffer, 0, nSize*nModifier);
 
 					if(nBytesRead==0)
 					{
@@ -329,21 +325,21 @@ namespace SharpUtils
 		{
 			FileDetails fromDetails = new FileDetails(strFromFile);
 			FileDetails toDetails = new FileDetails(strToFile);
-			bool bFile=false;
+			bool bCopy=false;
 			// check if to file exists
 			if(toDetails.GetInfo.Exists==false)
 			{
-				bFile = true;
+				bCopy = true;
 			}
 
 			// if date from is greater than date to copy
 			if(fromDetails.GetInfo.LastWriteTime > toDetails.GetInfo.LastWriteTime)
 			{
-				bFile = true;
+				bCopy = true;
 			}
 
 			// if bCopy is true does not bother checking dates etc just copies
-			if(bFile==true)
+			if(bCopy==true)
 			{
 				streamFromFile = fromDetails.GetStream;
 				streamToFile = toDetails.GetStream;
@@ -495,7 +491,7 @@ namespace SharpUtils
 		/// </summary>
 		public bool CopyCheckedFile( FileDetails fileDetailsFromFile, FileDetails fileDetailsToFile)
 		{
-			bool bFile=false;
+			bool bCopy=false;
 
 			streamFromFile = fileDetailsFromFile.GetStream;
 			FileInfo fileFromInfo = fileDetailsFromFile.GetInfo;
@@ -507,14 +503,14 @@ namespace SharpUtils
 			// check if to file exists
 			if(fileToInfo.Exists==false)
 			{
-				bFile = true;
+				bCopy = true;
 			}
 			else
 			{
 				// if date from is greater than date to copy
 				if(fileFromInfo.LastWriteTime > fileToInfo.LastWriteTime)
 				{
-					bFile = true;
+					bCopy = true;
 				}
 				else
 				{	// only close if not copy file
@@ -525,7 +521,7 @@ namespace SharpUtils
 			
 
 			// if bCopy is true does not bother checking dates etc just copies
-			if(bFile==true)
+			if(bCopy==true)
 			{
 				if(Copy()==true)
 				{
