@@ -106,7 +106,7 @@ namespace PicLib.EqImage
 			{
 				for(int j = 0; j < m_iWidth; j += m_iBlockSize) 
 				{
-					s.m_KeySignature[ nIndex ] = (double)0;
+					s.m_KeySignature[ nIndex ] = 0;
 					//find average density over the block
 					int c = 0;				
 					for(int m=0; m < m_iBlockSize; m++) 
@@ -116,7 +116,7 @@ namespace PicLib.EqImage
 							c += bmp.GetPixel (j + n, i + m).B;
 						}
 					}
-					s.m_KeySignature[ nIndex ] = Math.Sqrt((double)c);
+					s.m_KeySignature[ nIndex ] = Math.Sqrt(c);
 					nIndex++;
 				}
 			}
@@ -184,11 +184,8 @@ namespace PicLib.EqImage
 			bmp2.GrayScale ();
 			double dist;
 			ImageConverter converter = new ImageConverter ();
-			byte[] buffer1 = new byte[ 1 ];
-			buffer1 = (byte[]) converter.ConvertTo (bmp1.GetBitmap (), buffer1.GetType ());
-
-			byte[] buffer2 = new byte[ 1 ];
-			buffer2 = (byte[]) converter.ConvertTo (bmp2.GetBitmap (), buffer2.GetType ());
+			byte[] buffer1 = (byte[]) converter.ConvertTo (bmp1.GetBitmap (), typeof (byte[]));
+			byte[] buffer2 = (byte[]) converter.ConvertTo (bmp2.GetBitmap (), typeof (byte[]));
 
 			SHA256 sha256 = new SHA256Managed();
 			byte[] hash1 = sha256.ComputeHash(buffer1);
